@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Microsoft.FSharp.Collections;
+using Microsoft.FSharp.Control;
+using Microsoft.FSharp.Core;
+
+namespace Logger
+{
+[Serializable]
+  public sealed partial class Log : IDisposable
+  {
+    internal FSharpMailboxProcessor<Command> writeAgent;
+    internal System.Text.Encoding encoding;
+    internal string moduleName;
+    internal StreamWriter stream;
+    internal string filename;
+    internal string logDir;
+    internal Object monitor;
+    internal List<IListener> listeners;
+    internal static Log instance;
+
+    internal void Write(string message, Severity severity)
+    {
+      string modName;
+      // The first stack frame that yields module information names the source; otherwise the
+      // logger's own module name is used.
+      var moduleName = ArrayModule.TryPick(
+        FSharpFunc<StackFrame, FSharpOption<string>>.FromConverter(f => extractModuleInfo(f.GetMethod())),
+        new StackTrace().GetFrames());
+      if (moduleName != null)
+        modName = moduleName.Value;
+      else
+        modName = this.moduleName;
+      writeAgent.Post(Command.NewWrite(new Message(
+        message,
+        Thread.CurrentThread.Name,
+        Thread.CurrentThread.ManagedThreadId,
+        modName,
+        severity
+      )));
+    }
+
+    internal void Stop()
+    {
+      // To ensure all messages are processed before closing down.
+      writeAgent.PostAndReply<Unit>(
+        FSharpFunc<FSharpAsyncReplyChannel<Unit>, Command>.FromConverter(channel =>
+          Command.NewClose(channel)),
+        null);
+    }
+    public string LogDirectory
+    {
+      get { return logDir; }
+      set {
+        var @this = this; @this.setLogDirectory(value); }
+    }
+    public static void SetLogDirectory(string dir)
+    {
+      Log.instance.setLogDirectory(dir);
+    }
+    public static void AddGlobalListener(IListener listener)
+    {
+      Log.instance.AddListener(listener);
+    }
+    public static void RemoveGlobalListener(IListener listener)
+    {
+      Log.instance.RmListener(listener);
+    }
+[CompilationArgumentCounts(new int[]{1, 1, 1})]
+    public static b LogWithTime<a, b>(Severity severity, FSharpFunc<Unit, a> f, PrintfFormat<b, Unit, string, a> format)
+    {
+      var watch = new System.Diagnostics.Stopwatch();
+      watch.Start();
+      // The operation runs before the message is formatted, and its result is returned once the
+      // message has been written.
+      var ret = f.Invoke(null);
+      watch.Stop();
+      return PrintfModule.PrintFormatToStringThen<a, b>(
+        FSharpFunc<string, a>.FromConverter((string msg)=>{
+          Log.instance.Write(msg, severity);
+          return ret;
+        }), format);
+    }
+    public static b Debug<b>(PrintfFormat<b, Unit, string, Unit> format)
+    {
+      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+        FSharpFunc<string, Unit>.FromConverter((string msg)=>{
+          Log.instance.Write(msg, Severity.Debug);
+          return null;
+        }), format);
+    }
+    public static b Info<b>(PrintfFormat<b, Unit, string, Unit> format)
+    {
+      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+        FSharpFunc<string, Unit>.FromConverter((string msg)=>{
+          Log.instance.Write(msg, Severity.Info);
+          return null;
+        }), format);
+    }
+    public static b Warning<b>(PrintfFormat<b, Unit, string, Unit> format)
+    {
+      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+        FSharpFunc<string, Unit>.FromConverter((string msg)=>{
+          Log.instance.Write(msg, Severity.Warning);
+          return null;
+        }), format);
+    }
+    public static b Error<b>(PrintfFormat<b, Unit, string, Unit> format)
+    {
+      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+        FSharpFunc<string, Unit>.FromConverter((string msg)=>{
+          Log.instance.Write(msg, Severity.Error);
+          return null;
+        }), format);
+    }
+    public static b Fatal<b>(PrintfFormat<b, Unit, string, Unit> format)
+    {
+      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+        FSharpFunc<string, Unit>.FromConverter((string msg)=>{
+          Log.instance.Write(msg, Severity.Fatal);
+          return null;
+        }), format);
+    }
+    public static void Shutdown()
+    {
+      Log.instance.Stop();
+    }
+    void IDisposable.Dispose()
+    {
+      // The writer is null until a file has been opened.
+      if (this.stream != null)
+        this.stream.Dispose();
+      ((IDisposable)this.writeAgent).Dispose();
+    }
+
+		internal FSharpOption<int> extractNumberFromLogfilepath(string path)
+		{
+			// A null path, or a name whose part before the first dot is not an integer, gives no
+			// number.
+			if (path != null)
+			{
+				var filename = path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+				int dot = filename.IndexOf('.');
+				string numString = dot >= 0 ? filename.Remove(dot) : filename;
+				int num;
+				if (int.TryParse(numString, out num))
+					return FSharpOption<int>.Some(num);
+				else
+					return null;
+			}
+			return null;
+		}
+
+		internal void openLogFile(long entryNumber)
+		{
+			var @this = this;
+			// With no directory set, no file is opened and the current writer is left as it is.
+			if (logDir != null)
+			try
+			{
+				// A file already open is kept unless this is every 100th entry and it has passed
+				// 50 MB (52428800 = 50 * 1024 * 1024); entry 300 on a 60 MB file rolls over, entry
+				// 301 does not.
+				if (this.stream != null)
+					if (!(entryNumber % 100L == 0L && this.stream.BaseStream.Length > 52428800L))
+					{
+						return;
+					}
+				if (this.stream != null)
+				{
+					// The writer must be closed before compressing so buffered text reaches disk
+					// and the file is not held open; the uncompressed copy is deleted only after
+					// compression.
+					this.stream.Close();
+					@this.compress(this.filename);
+					File.Delete(filename);
+				}
+				// The highest number found in the folder wins, starting at 1 when none parse, so
+				// an empty folder writes to 0001.log.
+				int logNumber = 1;
+				foreach (string file in Directory.GetFiles(logDir))
+				{
+					// Compressed files count too, since only the text before the first dot is
+					// parsed: "0007.log.gzip" yields 7.
+					var numberOption = @this.extractNumberFromLogfilepath(file);
+					if (numberOption != null)
+					{
+						var num = numberOption.Value;
+						if (num > logNumber)
+							logNumber = num;
+					}
+				}
+				// The number is padded to four digits, so 7 becomes "0007.log".
+				this.filename = Path.Combine(logDir, $"{logNumber:D4}.log");
+				try
+				{
+					// A compressed copy, or an existing file over 50 MB, means this number is
+					// finished, so the next one is used instead.
+					if (File.Exists(filename + ".gzip"))
+					{
+						filename = Path.Combine(logDir, $"{logNumber + 1:D4}.log");
+					}
+					else if (new FileInfo(this.filename).Length > 52428800L)
+					{
+						filename = Path.Combine(logDir, $"{logNumber + 1:D4}.log");
+					}
+				}
+				catch (FileNotFoundException)
+				{
+				}
+				// Appending lets a restart continue the newest file that is still under the limit.
+				this.stream = new StreamWriter(filename, append: true, encoding: encoding);
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine("Can't open the file log: {0}", e);
+			}
+		}
+  }
+}

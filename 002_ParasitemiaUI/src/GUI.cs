@@ -1,0 +1,281 @@
+using ParasitemiaCore;
+using ParasitemiaUIControls;
+using ParasitemiaUI.Validation;
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using Microsoft.FSharp.Core;
+
+namespace ParasitemiaUI
+{
+    public static partial class GUI
+    {
+        public static void refreshFrames(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+            foreach (var frame in win.canvasCurrentImage.Children.OfType<RBCFrame>()) {
+                // Each frame's Tag must hold a Types.RBC; the casts here throw if any other child
+                // tag type is present. A null srcImg hides the frame instead of sizing it.
+                SourceImage srcImg = state.sourceImages.Find(Functional.funcFindSrcImgByRBC((Types.RBC) frame.Tag));
+
+                // Frames stay hidden while the "RBC Overlay" view is selected, since that view
+                // draws its own overlays. Healthy cells show only when displayHealthy is true;
+                // infected cells always show.
+                if (win.cmbImageView.SelectedIndex != win.cmbImageView.Items.IndexOf("RBC Overlay") &&
+                    srcImg != null &&
+                    (displayHealthy.Value == true || ((Types.RBC) frame.Tag).IsInfected)) {
+                    setToolkitRBCSettings(win, srcImg, currentScale);
+                    setToolkitRBCInfo(win, state, txtImageName_TextChanged, currentScale, displayHealthy, srcImg, (Types.RBC) frame.Tag, false);
+
+                    frame.Visibility = Visibility.Visible;
+                    frame.lblId.Visibility = win.menuDisplayRBCIDs.IsChecked == true ? Visibility.Visible : Visibility.Hidden;
+
+                    if (((Types.RBC) frame.Tag).IsInfected) {
+                        frame.lblMarker.Visibility = Visibility.Visible;
+                        frame.Fill = Brushes.Green;
+                        // Infected cells are drawn as a small marker, one eighth of the average
+                        // cell size, scaled by zoom. With averageRBCSize 40 and scale 1.5 the
+                        // marker is 7.5 units square.
+                        frame.Width = (float) (currentScale.Value * (srcImg.averageRBCSize / 8));
+                        frame.Height = (float) (currentScale.Value * (srcImg.averageRBCSize / 8));
+
+                        // Healthy frames get the higher Z index, so a healthy outline drawn over
+                        // an infected marker stays on top of it.
+                        Canvas.SetZIndex(frame, 1);
+                    } else {
+                        frame.BorderThickness = new Thickness(2, 2, 2, 2);
+                        frame.BorderBrush = Brushes.Lime;
+
+                        // Healthy cells get a full-size outline of the average cell diameter times
+                        // the zoom scale, e.g. 40 * 1.5 = 60.
+                        frame.Width = (float) (currentScale.Value * srcImg.averageRBCSize);
+                        frame.Height = (float) (currentScale.Value * srcImg.averageRBCSize);
+
+                        Canvas.SetZIndex(frame, 2);
+                    }
+                } else {
+                    frame.Visibility = Visibility.Hidden;
+                }
+            }
+        }
+
+        public static void refreshPageCount(MainWindow win, State.mo state) {
+            int currentSourcePage = state.currentSourcePage;
+            // With no list selection SelectedIndex is -1, so sourcePage equals currentSourcePage.
+            int sourcePage = currentSourcePage + (win.imgCollectionCtrl.lstImages.SelectedIndex + 1);
+            int imgCount = state.sourceImages.Count;
+
+            if (imgCount > 0) {
+                win.lblCurrentPage.Content = $"{currentSourcePage}-{sourcePage}";
+            } else {
+                // An empty collection shows " 0" instead of a range.
+                win.lblCurrentPage.Content = $" 0";
+            }
+        }
+
+        public static void refreshImageView(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+            int selIndex = win.imgCollectionCtrl.lstImages.SelectedIndex;
+
+            // Out-of-range or absent selections leave the view untouched, which also covers an
+            // empty collection.
+            if (selIndex > -1 && selIndex < state.sourceImages.Count) {
+                SourceImage srcImg = state.sourceImages[selIndex];
+
+                // Matching is on the combobox text, so these strings must stay identical to the
+                // item labels. Any unlisted view, including "RBC Overlay", clears the image source
+                // here.
+                switch (win.cmbImageView.Text) {
+                    case "Preview":
+                        win.imgCanvasViewer.imgCurrentImage.Source = srcImg.imageSource;
+                        break;
+                    case "Segmented":
+                        win.imgCanvasViewer.imgCurrentImage.Source = srcImg.segmentSource;
+                        break;
+                    case "Marker":
+                        win.imgCanvasViewer.imgCurrentImage.Source = srcImg.markerSource;
+                        break;
+                    case "Watershed":
+                        win.imgCanvasViewer.imgCurrentImage.Source = srcImg.watershedSource;
+                        break;
+                    case "Threshold":
+                        win.imgCanvasViewer.imgCurrentImage.Source = srcImg.thresholdSource;
+                        break;
+                    default:
+                        win.imgCanvasViewer.imgCurrentImage.Source = null;
+                        break;
+                }
+                
+                // Changing the view always resets the ID display to off, before refreshFrames
+                // reads it.
+                win.menuDisplayRBCIDs.IsChecked = false;
+
+                refreshFrames(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
+                refreshPageCount(win, state);
+
+                // The overlay canvas is redrawn only after frames are refreshed, so the frames are
+                // already hidden for this view.
+                if (win.cmbImageView.Text == "RBC Overlay") {
+                    win.rbcOverlayCanvas.drawRBCOverlays();
+                }
+            }
+        }
+
+        public static void bindGUI(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+            win.imgCollectionCtrl.lstImages.SelectionChanged += (src, show) => {
+                if (win.cmbImageView.Text == "RBC Overlay") {
+                    // The overlay path repeats the range check itself because it skips
+                    // refreshImageView.
+                    int selIndex = win.imgCollectionCtrl.lstImages.SelectedIndex;
+                    if (selIndex < 0 || selIndex >= state.sourceImages.Count) {
+                        return;
+                    }
+
+                    // In overlay mode the healthy-cell setting comes from the menu item rather
+                    // than keeping its previous value.
+                    displayHealthy.Value = win.menuHighlightUnInfectedRBC.IsChecked;
+
+                    // All canvas children, the RBC frames included, are removed before the overlay
+                    // is drawn; refreshFrames afterwards has nothing left to touch.
+                    win.canvasCurrentImage.Children.Clear();
+                    win.imgCanvasViewer.imgCurrentImage.Source = state.sourceImages[selIndex].overlaySource;
+                    win.rbcOverlayCanvas.drawRBCOverlays();
+                } else {
+                    refreshImageView(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
+                }
+            };
+
+            /**
+             * We need to rebind image combobox change event for new collection.
+             * We're going to reset displayHealthy back to true.
+             */
+            win.btnOpenCollection.Click += (obj, args) => {
+                // Opening a new collection shows healthy cells again, whatever the previous
+                // highlight state was.
+                displayHealthy.Value = true;
+            };
+        }
+
+        public static void bindCmbImageView(MainWindow win, State.mo state, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged) {
+            FSharpFunc<object, Unit> selectionChanged = FuncConvert.FromAction<object>(obj => refreshSelectedImageView(win, state, canvasCurrentImageColor, txtImageName_TextChanged, currentScale, displayHealthy));
+            // The command can run only while at least one source image is loaded.
+            FSharpFunc<object, bool> canExecute = FuncConvert.FromFunc<object, bool>(obj => state.sourceImages.Count() > 0);
+
+            var fnBinding = new ActionCommand(selectionChanged, canExecute);
+
+            win.cmbImageView.DataContext = fnBinding;
+            win.cmbImageView.SelectionChanged += delegate (Object sender, SelectionChangedEventArgs args) {
+                // The handler runs on every selection change, whatever the command's canExecute
+                // result is.
+                selectionChanged.Invoke(args);
+            };
+        }
+
+        public static void setUIWindowThumbSize(MainWindow win, int size) {
+            win.imgCollectionCtrl.lstImages.ItemWidth = size;
+            win.imgCollectionCtrl.lstImages.ItemHeight = size;
+        }
+
+        [STAThread]
+        public static int Main(string[] argv) {
+            //Define inital configuration for the app
+            var defaultConfig = new ParasitemiaCore.Config.Config();
+
+            Application app = new Application();
+            MainWindow win = new MainWindow();
+
+            State.mo state = State.InitState;
+
+            FSharpRef<double> currentScale = new FSharpRef<double>(1.0);
+            FSharpRef<bool> displayHealthy = new FSharpRef<bool>(true);
+
+            //Set base color for UI components
+            Brush defaultElementColor = new SolidColorBrush(Color.FromArgb(255, 161, 133, 120));
+            // The canvas background is captured before any colors are changed so later refreshes
+            // can restore it.
+            var canvasCurrentImageColor = win.canvasCurrentImage.Background;
+
+            win.Background = defaultElementColor;
+
+            win.btnZoomOut.Background = defaultElementColor;
+
+            win.btnZoomIn.Background = defaultElementColor;
+
+            win.gridCtrls.Background = defaultElementColor;
+
+            win.cmbImageView.Background = defaultElementColor;
+
+            win.menuMain.Background = defaultElementColor;
+
+            win.txtImageName.Background = defaultElementColor;
+
+            var label_color = new SolidColorBrush(Color.FromArgb(255, 100, 75, 60));
+
+            win.menuImage.Foreground = label_color;
+            win.menuRBC.Foreground = label_color;
+
+            //Register lstImages and viewer control condition, zoom, thumb size defaults
+            var validateLstAndViewerConditions = BindingFunctions.getCommandCanExecute(win, state.sourceImages.Count);
+            // The validation closure receives the image count at startup; images loaded later do
+            // not update that captured number.
+            TextChangedEventHandler txtImageName_TextChanged = BindingFunctions.txtImageName_TextChanged(win, state, validateLstAndViewerConditions);
+
+            FSharpFunc<object, Unit> setUIBinding = FuncConvert.FromAction<object>(obj => refreshUIBinding(defaultConfig, win, state, canvasCurrentImageColor, txtImageName_TextChanged, currentScale, displayHealthy));
+            FSharpFunc<object, bool> canSetUIBinding = FuncConvert.FromFunc<object, bool>(obj => true);
+            // The window data context command rebuilds the UI bindings from defaultConfig and can
+            // always execute.
+            win.DataContext = new ActionCommand(setUIBinding, canSetUIBinding);
+
+            //Execute set default display size for min/max thumb size indices and validation
+            setUIWindowThumbSize(win, defaultConfig.thumbSize);
+
+            //Image view combobox index and data bindings
+            bindCmbImageView(win, state, currentScale, displayHealthy, canvasCurrentImageColor, txtImageName_TextChanged);
+            // Both bindings must be attached before the first refreshImageView call at the end of
+            // Main.
+            bindGUI(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
+
+            //Capture screen properties, set MainWindow width/height and showdialog
+            win.Width = SystemParameters.WorkArea.Width;
+            // The window is sized to the work area, which excludes the taskbar, instead of using a
+            // maximized state.
+            win.Height = SystemParameters.WorkArea.Height;
+
+            //Set last scroll position and register window scroll changed event
+            ScrollChangedEventHandler scrollChanged = (obj, args) => scrollCurrentUIImage(win, state, currentScale);
+
+            //Initialize the current port, displayed image size value, slider thumb size and region boundaries
+            setCurrentImageCanvasSize(win, state, win.canvasCurrentImage, scrollChanged, currentScale, displayHealthy);
+
+            win.btnZoomIn.Click += delegate (Object sender, RoutedEventArgs args) {
+                // Zoom buttons reuse the keyboard zoom path by passing the matching plus or minus
+                // key.
+                handleZoom(win, state, currentScale, displayHealthy, Key.OemPlus, "refreshFrames");
+            };
+
+            win.btnZoomOut.Click += delegate (Object sender, RoutedEventArgs args) {
+                handleZoom(win, state, currentScale, displayHealthy, Key.OemMinus, "refreshFrames");
+            };
+
+            FSharpFunc<object, Unit> highlightRBC = FuncConvert.FromAction<object>(obj => {
+                // The menu item's checked state is toggled by hand, and displayHealthy mirrors the
+                // new value.
+                win.menuHightlightRBC.IsChecked = !win.menuHightlightRBC.IsChecked;
+                displayHealthy.Value = win.menuHightlightRBC.IsChecked;
+
+                refreshFrames(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
+                // refreshImageView calls refreshFrames again, so frames are refreshed twice per
+                // toggle.
+                refreshImageView(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
+            });
+            FSharpFunc<object, bool> canHighlightRBC = FuncConvert.FromFunc<object, bool>(obj => true);
+            win.menuHightlightRBC.Command = new ActionCommand(highlightRBC, canHighlightRBC);
+
+            // Initial draw; with an empty state it returns at once because no item is selected.
+            refreshImageView(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
+
+            // Run blocks until the window closes, and its exit code becomes the process exit code.
+            return app.Run(win);
+        }
+    }
+}
