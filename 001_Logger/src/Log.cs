@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
+using System.Reflection;
 using System.Threading;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Control;
@@ -21,6 +23,95 @@ namespace Logger
     internal Object monitor;
     internal List<IListener> listeners;
     internal static Log instance;
+
+    static Log()
+    {
+      instance = new Log();
+    }
+
+    private Log()
+    {
+      this.encoding = System.Text.Encoding.UTF8;
+      this.moduleName = typeof(Log).Assembly.GetName().Name;
+      this.monitor = new Object();
+      this.listeners = new List<IListener>();
+      // Entries are counted from 0; openLogFile rolls the file over on every 100th.
+      long entryNumber = 0L;
+      FSharpAsync<Unit> loop(FSharpMailboxProcessor<Command> inbox) =>
+        ExtraTopLevelOperators.DefaultAsyncBuilder.Bind(inbox.Receive(null),
+          FSharpFunc<Command, FSharpAsync<Unit>>.FromConverter(command => {
+            if (command is Command.Write write)
+            {
+              var msg = write.Item;
+              var header = $"{msg.dateTime:yyyy-MM-dd HH:mm:ss.fff} [{msg.severity}] {{{msg.threadName}, {msg.threadId}}} ({msg.moduleName})";
+              lock (monitor)
+              {
+                openLogFile(entryNumber++);
+                if (this.stream != null)
+                {
+                  this.stream.WriteLine("{0} : {1}", header, msg.message);
+                  this.stream.Flush();
+                }
+                foreach (var listener in listeners)
+                  listener.NewEntry(msg.severity, header, msg.message);
+              }
+            }
+            else if (command is Command.Close close)
+            {
+              lock (monitor)
+                this.stream?.Flush();
+              close.Item.Reply(null);
+            }
+            return loop(inbox);
+          }));
+      this.writeAgent = FSharpMailboxProcessor<Command>.Start(
+        FSharpFunc<FSharpMailboxProcessor<Command>, FSharpAsync<Unit>>.FromConverter(loop), null);
+    }
+
+    internal FSharpOption<string> extractModuleInfo(MethodBase method)
+    {
+      // The logger's own frames and FSharp.Core's (its printf machinery) name no source.
+      if (method == null)
+        return null;
+      var assembly = method.Module.Assembly;
+      if (assembly == typeof(Log).Assembly || assembly == typeof(FSharpFunc<,>).Assembly)
+        return null;
+      return FSharpOption<string>.Some(assembly.GetName().Name);
+    }
+
+    internal void setLogDirectory(string dir)
+    {
+      lock (monitor)
+      {
+        // The next entry opens its file in the new folder.
+        if (this.stream != null)
+        {
+          this.stream.Close();
+          this.stream = null;
+        }
+        this.logDir = dir;
+        Directory.CreateDirectory(dir);
+      }
+    }
+
+    internal void AddListener(IListener listener)
+    {
+      lock (monitor)
+        listeners.Add(listener);
+    }
+
+    internal void RmListener(IListener listener)
+    {
+      lock (monitor)
+        listeners.Remove(listener);
+    }
+
+    internal void compress(string file)
+    {
+      using (var input = File.OpenRead(file))
+      using (var output = new GZipStream(File.Create(file + ".gzip"), CompressionLevel.Optimal))
+        input.CopyTo(output);
+    }
 
     internal void Write(string message, Severity severity)
     {
@@ -80,7 +171,7 @@ namespace Logger
       watch.Stop();
       return PrintfModule.PrintFormatToStringThen<a, b>(
         FSharpFunc<string, a>.FromConverter((string msg)=>{
-          Log.instance.Write(msg, severity);
+          Log.instance.Write($"{msg} ({watch.ElapsedMilliseconds} ms)", severity);
           return ret;
         }), format);
     }

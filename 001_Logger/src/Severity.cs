@@ -1,0 +1,11 @@
+namespace Logger
+{
+  public enum Severity
+  {
+    Debug,
+    Info,
+    Warning,
+    Error,
+    Fatal
+  }
+}
