@@ -7,7 +7,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Microsoft.FSharp.Core;
+using Microsoft.Win32;
 
 namespace ParasitemiaUI
 {
@@ -54,6 +56,10 @@ namespace ParasitemiaUI
 
                         Canvas.SetZIndex(frame, 2);
                     }
+
+                    // Each frame is centred on its cell at the current scale.
+                    Canvas.SetLeft(frame, currentScale.Value * ((Types.RBC) frame.Tag).center.X - frame.Width / 2);
+                    Canvas.SetTop(frame, currentScale.Value * ((Types.RBC) frame.Tag).center.Y - frame.Height / 2);
                 } else {
                     frame.Visibility = Visibility.Hidden;
                 }
@@ -82,10 +88,11 @@ namespace ParasitemiaUI
             if (selIndex > -1 && selIndex < state.sourceImages.Count) {
                 SourceImage srcImg = state.sourceImages[selIndex];
 
-                // Matching is on the combobox text, so these strings must stay identical to the
-                // item labels. Any unlisted view, including "RBC Overlay", clears the image source
+                // Matching is on the combobox's selected item, since its text still names the
+                // previous view while SelectionChanged runs, so these strings must stay identical
+                // to the items. Any unlisted view, including "RBC Overlay", clears the image source
                 // here.
-                switch (win.cmbImageView.Text) {
+                switch (win.cmbImageView.SelectedItem as string) {
                     case "Preview":
                         win.imgCanvasViewer.imgCurrentImage.Source = srcImg.imageSource;
                         break;
@@ -110,12 +117,23 @@ namespace ParasitemiaUI
                 // reads it.
                 win.menuDisplayRBCIDs.IsChecked = false;
 
+                // The frames are rebuilt for the selected image, one for each of its cells.
+                win.canvasCurrentImage.Children.Clear();
+                foreach (var rbc in srcImg.rbcs) {
+                    var frame = new RBCFrame { Tag = rbc };
+                    frame.lblId.Content = rbc.num;
+                    win.canvasCurrentImage.Children.Add(frame);
+                }
+
                 refreshFrames(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
                 refreshPageCount(win, state);
+                // The information bar names the image even when it has no cells to frame.
+                setToolkitRBCSettings(win, srcImg, currentScale);
+                setToolkitRBCInfo(win, state, txtImageName_TextChanged, currentScale, displayHealthy, srcImg, null, false);
 
                 // The overlay canvas is redrawn only after frames are refreshed, so the frames are
                 // already hidden for this view.
-                if (win.cmbImageView.Text == "RBC Overlay") {
+                if (win.cmbImageView.SelectedItem as string == "RBC Overlay") {
                     win.rbcOverlayCanvas.drawRBCOverlays();
                 }
             }
@@ -133,13 +151,16 @@ namespace ParasitemiaUI
 
                     // In overlay mode the healthy-cell setting comes from the menu item rather
                     // than keeping its previous value.
-                    displayHealthy.Value = win.menuHighlightUnInfectedRBC.IsChecked;
+                    displayHealthy.Value = win.menuHightlightRBC.IsChecked;
 
                     // All canvas children, the RBC frames included, are removed before the overlay
                     // is drawn; refreshFrames afterwards has nothing left to touch.
                     win.canvasCurrentImage.Children.Clear();
                     win.imgCanvasViewer.imgCurrentImage.Source = state.sourceImages[selIndex].overlaySource;
                     win.rbcOverlayCanvas.drawRBCOverlays();
+                    refreshPageCount(win, state);
+                    setToolkitRBCSettings(win, state.sourceImages[selIndex], currentScale);
+                    setToolkitRBCInfo(win, state, txtImageName_TextChanged, currentScale, displayHealthy, state.sourceImages[selIndex], null, false);
                 } else {
                     refreshImageView(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
                 }
@@ -154,6 +175,8 @@ namespace ParasitemiaUI
                 // highlight state was.
                 displayHealthy.Value = true;
             };
+
+            win.menuDisplayRBCIDs.Click += (obj, args) => refreshFrames(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
         }
 
         public static void bindCmbImageView(MainWindow win, State.mo state, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged) {
@@ -174,6 +197,123 @@ namespace ParasitemiaUI
         public static void setUIWindowThumbSize(MainWindow win, int size) {
             win.imgCollectionCtrl.lstImages.ItemWidth = size;
             win.imgCollectionCtrl.lstImages.ItemHeight = size;
+        }
+
+        // Each zoom step multiplies or divides the scale by this factor.
+        private const double zoomFactor = 1.25;
+
+        // The image and its overlay are scaled together; the frames are placed at the scale by
+        // refreshFrames.
+        private static void applyScale(MainWindow win, FSharpRef<double> currentScale) {
+            var transform = new ScaleTransform(currentScale.Value, currentScale.Value);
+            win.imgCanvasViewer.LayoutTransform = transform;
+            win.rbcOverlayCanvas.LayoutTransform = transform;
+        }
+
+        public static void refreshUIBinding(ParasitemiaCore.Config.Config config, MainWindow win, State.mo state, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+            var dialog = new OpenFileDialog {
+                Title = "Open a collection of images",
+                Filter = "Images|*.png;*.jpg;*.jpeg;*.bmp;*.tif;*.tiff|All files|*.*",
+                Multiselect = true
+            };
+            // A cancelled dialog leaves the open collection as it is.
+            if (dialog.ShowDialog(win) != true) {
+                return;
+            }
+
+            // The list is refilled in place, since the bindings hold this very list.
+            state.sourceImages.Clear();
+            foreach (var file in dialog.FileNames) {
+                state.sourceImages.Add(new SourceImage {
+                    name = System.IO.Path.GetFileNameWithoutExtension(file),
+                    imageSource = new BitmapImage(new Uri(file))
+                });
+            }
+
+            setUIWindowThumbSize(win, config.thumbSize);
+            win.imgCollectionCtrl.lstImages.Items.Clear();
+            for (int i = 0; i < state.sourceImages.Count; i++) {
+                var preview = new ImageSourcePreview();
+                preview.imagePreview.Source = state.sourceImages[i].imageSource;
+                preview.txtImageNumber.Text = (i + 1).ToString();
+                win.imgCollectionCtrl.lstImages.Items.Add(preview);
+            }
+
+            currentScale.Value = 1.0;
+            applyScale(win, currentScale);
+            win.imgCollectionCtrl.lstImages.SelectedIndex = 0;
+            refreshSelectedImageView(win, state, canvasCurrentImageColor, txtImageName_TextChanged, currentScale, displayHealthy);
+        }
+
+        public static void refreshSelectedImageView(MainWindow win, State.mo state, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+            win.canvasCurrentImage.Background = canvasCurrentImageColor;
+            win.rbcOverlayCanvas.Children.Clear();
+
+            refreshImageView(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
+        }
+
+        public static void setCurrentImageCanvasSize(MainWindow win, State.mo state, Canvas canvasCurrentImage, ScrollChangedEventHandler scrollChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+            win.scrollViewCurrentImage.ScrollChanged += scrollChanged;
+            applyScale(win, currentScale);
+
+            // The overlay outlines the selected image's cells, the healthy ones only while they are
+            // highlighted, each as a square of the average cell size around its centre.
+            win.rbcOverlayCanvas.Regions = () => {
+                int selIndex = win.imgCollectionCtrl.lstImages.SelectedIndex;
+                if (selIndex < 0 || selIndex >= state.sourceImages.Count) {
+                    return Enumerable.Empty<Rect>();
+                }
+                SourceImage srcImg = state.sourceImages[selIndex];
+                double size = srcImg.averageRBCSize;
+                return srcImg.rbcs
+                    .Where(rbc => rbc.IsInfected || displayHealthy.Value)
+                    .Select(rbc => new Rect(rbc.center.X - size / 2, rbc.center.Y - size / 2, size, size));
+            };
+        }
+
+        public static void handleZoom(MainWindow win, State.mo state, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, Key key, string refresh) {
+            if (key == Key.OemPlus) {
+                currentScale.Value *= zoomFactor;
+            } else if (key == Key.OemMinus) {
+                currentScale.Value /= zoomFactor;
+            }
+            applyScale(win, currentScale);
+
+            // Both callers name refreshFrames; they have no name handler to pass.
+            refreshFrames(win, state, null, currentScale, displayHealthy);
+        }
+
+        public static void scrollCurrentUIImage(MainWindow win, State.mo state, FSharpRef<double> currentScale) {
+            var preview = win.imgCollectionCtrl.lstImages.SelectedItem as ImageSourcePreview;
+            var scroll = win.scrollViewCurrentImage;
+            if (preview == null || scroll.ExtentWidth == 0 || scroll.ExtentHeight == 0) {
+                return;
+            }
+
+            // The thumbnail shows the whole image: the part in view maps onto it by the ratio of
+            // their sizes, from where the thumbnail's picture starts.
+            double ratioX = preview.imagePreview.ActualWidth / scroll.ExtentWidth;
+            double ratioY = preview.imagePreview.ActualHeight / scroll.ExtentHeight;
+            Point origin = preview.imagePreview.TranslatePoint(new Point(0, 0), (UIElement) preview.viewport.Parent);
+            preview.viewport.Margin = new Thickness(origin.X + scroll.HorizontalOffset * ratioX, origin.Y + scroll.VerticalOffset * ratioY, 0, 0);
+            preview.viewport.Width = Math.Min(scroll.ViewportWidth, scroll.ExtentWidth) * ratioX;
+            preview.viewport.Height = Math.Min(scroll.ViewportHeight, scroll.ExtentHeight) * ratioY;
+        }
+
+        public static void setToolkitRBCSettings(MainWindow win, SourceImage srcImg, FSharpRef<double> currentScale) {
+            win.txtImageInformation1.Text = $"RBC size: {srcImg.averageRBCSize * currentScale.Value:0.#} px";
+        }
+
+        public static void setToolkitRBCInfo(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, SourceImage srcImg, Types.RBC rbc, bool flag) {
+            // The name is written with the rename handler detached, so that writing it renames
+            // nothing. A refresh that has no handler to detach (a zoom) leaves the name as it is.
+            if (txtImageName_TextChanged != null) {
+                win.txtImageName.TextChanged -= txtImageName_TextChanged;
+                win.txtImageName.Text = srcImg.name;
+                win.txtImageName.TextChanged += txtImageName_TextChanged;
+            }
+
+            win.txtImageInformation2.Text = $"Infected RBCs: {srcImg.rbcs.Count(r => r.IsInfected)} / {srcImg.rbcs.Count}";
         }
 
         [STAThread]
@@ -215,9 +355,7 @@ namespace ParasitemiaUI
             win.menuRBC.Foreground = label_color;
 
             //Register lstImages and viewer control condition, zoom, thumb size defaults
-            var validateLstAndViewerConditions = BindingFunctions.getCommandCanExecute(win, state.sourceImages.Count);
-            // The validation closure receives the image count at startup; images loaded later do
-            // not update that captured number.
+            var validateLstAndViewerConditions = BindingFunctions.getCommandCanExecute(win, state.sourceImages);
             TextChangedEventHandler txtImageName_TextChanged = BindingFunctions.txtImageName_TextChanged(win, state, validateLstAndViewerConditions);
 
             FSharpFunc<object, Unit> setUIBinding = FuncConvert.FromAction<object>(obj => refreshUIBinding(defaultConfig, win, state, canvasCurrentImageColor, txtImageName_TextChanged, currentScale, displayHealthy));
