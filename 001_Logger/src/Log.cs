@@ -264,8 +264,10 @@ namespace Logger
 				{
 					// The writer must be closed before compressing so buffered text reaches disk
 					// and the file is not held open; the uncompressed copy is deleted only after
-					// compression.
+					// compression. The closed writer is dropped at once, so that a failure below
+					// leaves the next entry to open a file anew.
 					this.stream.Close();
+					this.stream = null;
 					@this.compress(this.filename);
 					File.Delete(filename);
 				}

@@ -90,8 +90,8 @@ namespace ParasitemiaUI
 
                 // Matching is on the combobox's selected item, since its text still names the
                 // previous view while SelectionChanged runs, so these strings must stay identical
-                // to the items. Any unlisted view, including "RBC Overlay", clears the image source
-                // here.
+                // to the items. "RBC Overlay" shows the overlay image, as the list's own overlay
+                // path does; any unlisted view clears the image source here.
                 switch (win.cmbImageView.SelectedItem as string) {
                     case "Preview":
                         win.imgCanvasViewer.imgCurrentImage.Source = srcImg.imageSource;
@@ -107,6 +107,9 @@ namespace ParasitemiaUI
                         break;
                     case "Threshold":
                         win.imgCanvasViewer.imgCurrentImage.Source = srcImg.thresholdSource;
+                        break;
+                    case "RBC Overlay":
+                        win.imgCanvasViewer.imgCurrentImage.Source = srcImg.overlaySource;
                         break;
                     default:
                         win.imgCanvasViewer.imgCurrentImage.Source = null;

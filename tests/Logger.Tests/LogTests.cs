@@ -128,14 +128,19 @@ namespace Logger.Tests
       Assert.Equal(newest == expected ? 2 : 1, lines.Length);
     }
 
-    [Fact]
-    public void AHundredthEntryRollsAFileOver50MBOverToTheNextNumber()
+    void WriteAFirstEntryThenGrowItsFilePast50MB()
     {
       Log.SetLogDirectory(dir);
       Log.Info(Text("first"));
       Log.Shutdown();
       using (var file = new FileStream(Path.Combine(dir, "0001.log"), FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
         file.SetLength(52428801L);
+    }
+
+    [Fact]
+    public void AHundredthEntryRollsAFileOver50MBOverToTheNextNumber()
+    {
+      WriteAFirstEntryThenGrowItsFilePast50MB();
       for (int i = 0; i < 100; i++)
         Log.Info(Text("later"));
       Log.Shutdown();
@@ -144,6 +149,20 @@ namespace Logger.Tests
       using (var reader = new StreamReader(new GZipStream(File.OpenRead(Path.Combine(dir, "0001.log.gzip")), CompressionMode.Decompress)))
         Assert.EndsWith("first", reader.ReadLine());
       Assert.All(Lines("0002.log"), line => Assert.EndsWith("later", line));
+    }
+
+    [Fact]
+    public void AFailedRollOverLetsTheFollowingEntriesReachTheNextNumber()
+    {
+      WriteAFirstEntryThenGrowItsFilePast50MB();
+      // A folder where the compressed copy goes makes the roll-over's compression fail.
+      Directory.CreateDirectory(Path.Combine(dir, "0001.log.gzip"));
+      for (int i = 0; i < 100; i++)
+        Log.Info(Text("later"));
+      Log.Info(Text("after"));
+
+      Assert.True(System.Threading.Tasks.Task.Run(Log.Shutdown).Wait(TimeSpan.FromSeconds(10)));
+      Assert.EndsWith("after", Lines("0002.log").Last());
     }
   }
 }
