@@ -145,8 +145,7 @@ namespace Logger
     public string LogDirectory
     {
       get { return logDir; }
-      set {
-        var @this = this; @this.setLogDirectory(value); }
+      set { setLogDirectory(value); }
     }
     public static void SetLogDirectory(string dir)
     {
@@ -247,7 +246,6 @@ namespace Logger
 
 		internal void openLogFile(long entryNumber)
 		{
-			var @this = this;
 			// With no directory set, no file is opened and the current writer is left as it is.
 			if (logDir != null)
 			try
@@ -268,7 +266,7 @@ namespace Logger
 					// leaves the next entry to open a file anew.
 					this.stream.Close();
 					this.stream = null;
-					@this.compress(this.filename);
+					compress(this.filename);
 					File.Delete(filename);
 				}
 				// The highest number found in the folder wins, starting at 1 when none parse, so
@@ -278,7 +276,7 @@ namespace Logger
 				{
 					// Compressed files count too, since only the text before the first dot is
 					// parsed: "0007.log.gzip" yields 7.
-					var numberOption = @this.extractNumberFromLogfilepath(file);
+					var numberOption = extractNumberFromLogfilepath(file);
 					if (numberOption != null)
 					{
 						var num = numberOption.Value;
