@@ -160,7 +160,7 @@ namespace Logger
       Log.instance.RmListener(listener);
     }
 [CompilationArgumentCounts(new int[]{1, 1, 1})]
-    public static b LogWithTime<a, b>(Severity severity, FSharpFunc<Unit, a> f, PrintfFormat<b, Unit, string, a> format)
+    public static TPrinter LogWithTime<TResult, TPrinter>(Severity severity, FSharpFunc<Unit, TResult> f, PrintfFormat<TPrinter, Unit, string, TResult> format)
     {
       var watch = new System.Diagnostics.Stopwatch();
       watch.Start();
@@ -168,47 +168,47 @@ namespace Logger
       // message has been written.
       var ret = f.Invoke(null);
       watch.Stop();
-      return PrintfModule.PrintFormatToStringThen<a, b>(
-        FSharpFunc<string, a>.FromConverter((string msg)=>{
+      return PrintfModule.PrintFormatToStringThen<TResult, TPrinter>(
+        FSharpFunc<string, TResult>.FromConverter((string msg)=>{
           Log.instance.Write($"{msg} ({watch.ElapsedMilliseconds} ms)", severity);
           return ret;
         }), format);
     }
-    public static b Debug<b>(PrintfFormat<b, Unit, string, Unit> format)
+    public static TPrinter Debug<TPrinter>(PrintfFormat<TPrinter, Unit, string, Unit> format)
     {
-      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+      return PrintfModule.PrintFormatToStringThen<Unit, TPrinter>(
         FSharpFunc<string, Unit>.FromConverter((string msg)=>{
           Log.instance.Write(msg, Severity.Debug);
           return null;
         }), format);
     }
-    public static b Info<b>(PrintfFormat<b, Unit, string, Unit> format)
+    public static TPrinter Info<TPrinter>(PrintfFormat<TPrinter, Unit, string, Unit> format)
     {
-      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+      return PrintfModule.PrintFormatToStringThen<Unit, TPrinter>(
         FSharpFunc<string, Unit>.FromConverter((string msg)=>{
           Log.instance.Write(msg, Severity.Info);
           return null;
         }), format);
     }
-    public static b Warning<b>(PrintfFormat<b, Unit, string, Unit> format)
+    public static TPrinter Warning<TPrinter>(PrintfFormat<TPrinter, Unit, string, Unit> format)
     {
-      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+      return PrintfModule.PrintFormatToStringThen<Unit, TPrinter>(
         FSharpFunc<string, Unit>.FromConverter((string msg)=>{
           Log.instance.Write(msg, Severity.Warning);
           return null;
         }), format);
     }
-    public static b Error<b>(PrintfFormat<b, Unit, string, Unit> format)
+    public static TPrinter Error<TPrinter>(PrintfFormat<TPrinter, Unit, string, Unit> format)
     {
-      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+      return PrintfModule.PrintFormatToStringThen<Unit, TPrinter>(
         FSharpFunc<string, Unit>.FromConverter((string msg)=>{
           Log.instance.Write(msg, Severity.Error);
           return null;
         }), format);
     }
-    public static b Fatal<b>(PrintfFormat<b, Unit, string, Unit> format)
+    public static TPrinter Fatal<TPrinter>(PrintfFormat<TPrinter, Unit, string, Unit> format)
     {
-      return PrintfModule.PrintFormatToStringThen<Unit, b>(
+      return PrintfModule.PrintFormatToStringThen<Unit, TPrinter>(
         FSharpFunc<string, Unit>.FromConverter((string msg)=>{
           Log.instance.Write(msg, Severity.Fatal);
           return null;
