@@ -20,7 +20,7 @@ namespace ParasitemiaUI.Validation
         /// <summary>
         /// Renames the selected image to the text of txtImageName, while canExecute holds.
         /// </summary>
-        public static TextChangedEventHandler txtImageName_TextChanged(MainWindow win, State.mo state, FSharpFunc<object, bool> canExecute) {
+        public static TextChangedEventHandler txtImageName_TextChanged(MainWindow win, State.Model state, FSharpFunc<object, bool> canExecute) {
             return (sender, args) => {
                 if (canExecute.Invoke(null)) {
                     state.sourceImages[win.imgCollectionCtrl.lstImages.SelectedIndex].name = win.txtImageName.Text;

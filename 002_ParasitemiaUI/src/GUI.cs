@@ -15,7 +15,7 @@ namespace ParasitemiaUI
 {
     public static partial class GUI
     {
-        public static void refreshFrames(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+        public static void refreshFrames(MainWindow win, State.Model state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
             foreach (var frame in win.canvasCurrentImage.Children.OfType<RBCFrame>()) {
                 // Each frame's Tag must hold a Types.RBC; the casts here throw if any other child
                 // tag type is present. A null srcImg hides the frame instead of sizing it.
@@ -66,7 +66,7 @@ namespace ParasitemiaUI
             }
         }
 
-        public static void refreshPageCount(MainWindow win, State.mo state) {
+        public static void refreshPageCount(MainWindow win, State.Model state) {
             int currentSourcePage = state.currentSourcePage;
             // With no list selection SelectedIndex is -1, so sourcePage equals currentSourcePage.
             int sourcePage = currentSourcePage + (win.imgCollectionCtrl.lstImages.SelectedIndex + 1);
@@ -80,7 +80,7 @@ namespace ParasitemiaUI
             }
         }
 
-        public static void refreshImageView(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+        public static void refreshImageView(MainWindow win, State.Model state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
             int selIndex = win.imgCollectionCtrl.lstImages.SelectedIndex;
 
             // Out-of-range or absent selections leave the view untouched, which also covers an
@@ -142,7 +142,7 @@ namespace ParasitemiaUI
             }
         }
 
-        public static void bindGUI(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+        public static void bindGUI(MainWindow win, State.Model state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
             win.imgCollectionCtrl.lstImages.SelectionChanged += (src, show) => {
                 if (win.cmbImageView.Text == "RBC Overlay") {
                     // The overlay path repeats the range check itself because it skips
@@ -182,7 +182,7 @@ namespace ParasitemiaUI
             win.menuDisplayRBCIDs.Click += (obj, args) => refreshFrames(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
         }
 
-        public static void bindCmbImageView(MainWindow win, State.mo state, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged) {
+        public static void bindCmbImageView(MainWindow win, State.Model state, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged) {
             FSharpFunc<object, Unit> selectionChanged = FuncConvert.FromAction<object>(obj => refreshSelectedImageView(win, state, canvasCurrentImageColor, txtImageName_TextChanged, currentScale, displayHealthy));
             // The command can run only while at least one source image is loaded.
             FSharpFunc<object, bool> canExecute = FuncConvert.FromFunc<object, bool>(obj => state.sourceImages.Count() > 0);
@@ -213,7 +213,7 @@ namespace ParasitemiaUI
             win.rbcOverlayCanvas.LayoutTransform = transform;
         }
 
-        public static void refreshUIBinding(ParasitemiaCore.Config.Config config, MainWindow win, State.mo state, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+        public static void refreshUIBinding(ParasitemiaCore.Config.Config config, MainWindow win, State.Model state, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
             var dialog = new OpenFileDialog {
                 Title = "Open a collection of images",
                 Filter = "Images|*.png;*.jpg;*.jpeg;*.bmp;*.tif;*.tiff|All files|*.*",
@@ -248,14 +248,14 @@ namespace ParasitemiaUI
             refreshSelectedImageView(win, state, canvasCurrentImageColor, txtImageName_TextChanged, currentScale, displayHealthy);
         }
 
-        public static void refreshSelectedImageView(MainWindow win, State.mo state, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+        public static void refreshSelectedImageView(MainWindow win, State.Model state, Brush canvasCurrentImageColor, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
             win.canvasCurrentImage.Background = canvasCurrentImageColor;
             win.rbcOverlayCanvas.Children.Clear();
 
             refreshImageView(win, state, txtImageName_TextChanged, currentScale, displayHealthy);
         }
 
-        public static void setCurrentImageCanvasSize(MainWindow win, State.mo state, Canvas canvasCurrentImage, ScrollChangedEventHandler scrollChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
+        public static void setCurrentImageCanvasSize(MainWindow win, State.Model state, Canvas canvasCurrentImage, ScrollChangedEventHandler scrollChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
             win.scrollViewCurrentImage.ScrollChanged += scrollChanged;
             applyScale(win, currentScale);
 
@@ -274,7 +274,7 @@ namespace ParasitemiaUI
             };
         }
 
-        public static void handleZoom(MainWindow win, State.mo state, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, Key key, string refresh) {
+        public static void handleZoom(MainWindow win, State.Model state, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, Key key, string refresh) {
             if (key == Key.OemPlus) {
                 currentScale.Value *= zoomFactor;
             } else if (key == Key.OemMinus) {
@@ -286,7 +286,7 @@ namespace ParasitemiaUI
             refreshFrames(win, state, null, currentScale, displayHealthy);
         }
 
-        public static void scrollCurrentUIImage(MainWindow win, State.mo state, FSharpRef<double> currentScale) {
+        public static void scrollCurrentUIImage(MainWindow win, State.Model state, FSharpRef<double> currentScale) {
             var preview = win.imgCollectionCtrl.lstImages.SelectedItem as ImageSourcePreview;
             var scroll = win.scrollViewCurrentImage;
             if (preview == null || scroll.ExtentWidth == 0 || scroll.ExtentHeight == 0) {
@@ -307,7 +307,7 @@ namespace ParasitemiaUI
             win.txtImageInformation1.Text = $"RBC size: {srcImg.averageRBCSize * currentScale.Value:0.#} px";
         }
 
-        public static void setToolkitRBCInfo(MainWindow win, State.mo state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, SourceImage srcImg, Types.RBC rbc, bool flag) {
+        public static void setToolkitRBCInfo(MainWindow win, State.Model state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy, SourceImage srcImg, Types.RBC rbc, bool flag) {
             // The name is written with the rename handler detached, so that writing it renames
             // nothing. A refresh that has no handler to detach (a zoom) leaves the name as it is.
             if (txtImageName_TextChanged != null) {
@@ -327,7 +327,7 @@ namespace ParasitemiaUI
             Application app = new Application();
             MainWindow win = new MainWindow();
 
-            State.mo state = State.InitState;
+            State.Model state = State.InitState;
 
             FSharpRef<double> currentScale = new FSharpRef<double>(1.0);
             FSharpRef<bool> displayHealthy = new FSharpRef<bool>(true);

@@ -7,12 +7,12 @@ namespace ParasitemiaUI
         /// <summary>
         /// The program's model: the open collection and the page it starts at.
         /// </summary>
-        public class mo
+        public class Model
         {
             public List<SourceImage> sourceImages = new List<SourceImage>();
             public int currentSourcePage;
         }
 
-        public static mo InitState => new mo();
+        public static Model InitState => new Model();
     }
 }
