@@ -143,7 +143,7 @@ namespace ParasitemiaUI
         }
 
         public static void bindGUI(MainWindow win, State.Model state, TextChangedEventHandler txtImageName_TextChanged, FSharpRef<double> currentScale, FSharpRef<bool> displayHealthy) {
-            win.imgCollectionCtrl.lstImages.SelectionChanged += (src, show) => {
+            win.imgCollectionCtrl.lstImages.SelectionChanged += (obj, args) => {
                 if (win.cmbImageView.Text == "RBC Overlay") {
                     // The overlay path repeats the range check itself because it skips
                     // refreshImageView.
@@ -187,9 +187,7 @@ namespace ParasitemiaUI
             // The command can run only while at least one source image is loaded.
             FSharpFunc<object, bool> canExecute = FuncConvert.FromFunc<object, bool>(obj => state.sourceImages.Count() > 0);
 
-            var fnBinding = new ActionCommand(selectionChanged, canExecute);
-
-            win.cmbImageView.DataContext = fnBinding;
+            win.cmbImageView.DataContext = new ActionCommand(selectionChanged, canExecute);
             win.cmbImageView.SelectionChanged += delegate (Object sender, SelectionChangedEventArgs args) {
                 // The handler runs on every selection change, whatever the command's canExecute
                 // result is.
